@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace TrueBitRateGui;
+
+public partial class App : Application {
+
+}
