@@ -102,8 +102,9 @@ public partial class MainWindow {
 
 	// Handle kernel output
 	private void TrueBitRate_OutputDataReceived(object sender, System.Diagnostics.DataReceivedEventArgs e) {
-		// Data is null once the stream closes; that and blank lines are dropped before s[0] is
-		// read.
+		// Data is null once the stream closes, after every line: that ends the run. Blank lines
+		// are dropped before s[0] is read.
+		if (e.Data == null) { Dispatcher.Invoke(EndAnalysis); return; }
 		if (string.IsNullOrWhiteSpace(e.Data)) return;
 
 		var s = e.Data;
@@ -129,8 +130,8 @@ public partial class MainWindow {
 				return;
 		}
 
-		// Completion is checked only after a result or count line; EndAnalysis runs if the
-		// analyser has exited by then.
+		// After a result or count line, EndAnalysis also runs if the analyser has exited by then;
+		// the closing of the stream ends the run in any case.
 		if (_p?.HasExited ?? false) Dispatcher.Invoke(EndAnalysis);
 	}
 
