@@ -161,6 +161,7 @@ public partial class MainWindow {
 		};
 		// ArgumentList passes each path as its own argument, so spaces need no quoting.
 		foreach (var path in paths) si.ArgumentList.Add(path);
+		_p?.Dispose();
 		_p = new System.Diagnostics.Process { StartInfo = si };
 		_p.OutputDataReceived += TrueBitRate_OutputDataReceived;
 		_p.Start();
@@ -182,10 +183,12 @@ public partial class MainWindow {
 			var fmt = FMTS[formatter];
 			using (var sw = new StreamWriter(file)) {
 
-				fmt.WriteHeader(sw, META);
+				var ok = fmt.WriteHeader(sw, META);
 				// Same order as the list's Path sort.
-				foreach (var r in _results.OrderBy(r => r.Path)) fmt.WriteEntry(sw, META, r);
-				fmt.WriteFooter(sw, META);
+				foreach (var r in _results.OrderBy(r => r.Path)) ok &= fmt.WriteEntry(sw, META, r);
+				ok &= fmt.WriteFooter(sw, META);
+				// A formatter returns false when a write failed, so the save is reported as failed.
+				if (!ok) throw new IOException("the report could not be written in full");
 			}
 			MessageBox.Show($"Save to {file} was successful!", "Done", MessageBoxButton.OK, MessageBoxImage.Information);
 		} catch (Exception e) {

@@ -3,8 +3,8 @@ using TrueBitRateGui.DataClasses;
 
 namespace TrueBitRateGui.Formatters {
 	/// <summary>
-	/// Save calls WriteHeader, WriteEntry per result, then WriteFooter on one writer and ignores
-	/// the returned flags.
+	/// Save calls WriteHeader, WriteEntry per result, then WriteFooter on one writer and reports
+	/// the save as failed when any of them returns false.
 	/// </summary>
 	interface IOutputFormatter {
 		public string Name { get; }
