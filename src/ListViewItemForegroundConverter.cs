@@ -5,7 +5,6 @@ using TrueBitRateGui.DataClasses;
 
 namespace TrueBitRateGui
 {
-	[System.ComponentModel.TypeConverter(typeof(AnalyzeResult))]
 	class ListViewItemForegroundConverter : IValueConverter
 	{
 
