@@ -12,10 +12,10 @@ namespace TrueBitRateGui
 		public object Convert(object value, Type type, object parameter, System.Globalization.CultureInfo culture) {
 			// The style binds to the ListViewItem itself, so the row's result is read from its
 			// DataContext.
-			if (!(value is System.Windows.Controls.ListViewItem zItem && zItem.DataContext is AnalyzeResult zRes)) return null;
+			if (!(value is System.Windows.Controls.ListViewItem item && item.DataContext is AnalyzeResult result)) return null;
 
 			// These literals must stay in step with AnalyzeResult.Result.
-			return zRes.Result switch {
+			return result.Result switch {
 				"Fake!" => Brushes.Red,
 				"failed." => Brushes.Gray,
 				_ => Brushes.Black
