@@ -90,7 +90,9 @@ public partial class MainWindow {
 	private void About_Click(object sender, RoutedEventArgs e) {
 		MessageBox.Show($"TrueBitRate GUI v{META.GuiVersion}\nTrueBitRate (Kernel) v{META.KernelVersion}\n\nSample Works\nhttps://sample-works.example", "About", MessageBoxButton.OK, MessageBoxImage.Information);
 
-	} private void Window_Closing(object sender, CancelEventArgs e) {
+	}
+
+	private void Window_Closing(object sender, CancelEventArgs e) {
 		// Idle closes go ahead; while running, Yes kills the analyser and No cancels the close.
 		if (!IsRunning) return;
 
