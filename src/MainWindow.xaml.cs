@@ -180,9 +180,9 @@ public partial class MainWindow {
 		ShowProgress(0, "Completed.");
 	}
 
-	private void Save(int formatter, string file) {
+	private void Save(int formatterIndex, string file) {
 		try {
-			var fmt = FMTS[formatter];
+			var fmt = FMTS[formatterIndex];
 			using (var sw = new StreamWriter(file)) {
 
 				var ok = fmt.WriteHeader(sw, META);
